@@ -56,6 +56,7 @@ public class DiseaseInfo : MonoBehaviour
 
         descr = LeanTween.value(gameObject, 0, 1, FADE_ANIMATION_DURATION);
         descr.setEase(LeanTweenType.easeOutQuart);
+        descr.setOnComplete(OnCompleteShow);
         descr.setOnUpdate((float alpha) =>
         {
             OnFadeAnimationUpdate(alpha);

@@ -177,4 +177,16 @@ public partial class DiseaseManager
 	public static bool HasSavedDiseases(){
 		return PlayerPrefsManager.HasSavedDiseases();
 	}
+	
+	// Lista padrão de doenças (versão 1.6), carregada quando nada foi salvo. As descrições já estão
+	// em rich text do Unity, na forma que PrintAll imprime.
+	private static Disease[] GetBaseDiseases(){
+		Disease[] diseases = new Disease[] {
+			new Disease(1,"Queimadura", "<b>O que fazer:</b>\r\n• Resfrie o local com água corrente por 10 minutos.\r\n• Cubra com um pano limpo e úmido.\r\n\r\n<b>Não faça:</b> não aplique gelo, manteiga ou pasta de dente.", true),
+			new Disease(2,"Febre", "<b>O que fazer:</b>\r\n• Ofereça bastante líquido.\r\n• Mantenha a pessoa com roupas leves.\r\n\r\nProcure atendimento médico se a febre durar mais de três dias.", true),
+			new Disease(3,"Desidratação", "<b>O que fazer:</b>\r\n• Ofereça água aos poucos.\r\n• Mantenha a pessoa em local fresco.", true),
+			new Disease(4,"Picada de inseto", "<b>O que fazer:</b>\r\n• Lave o local com água e sabão.\r\n• Aplique uma compressa fria.", false),
+			new Disease(5,"Entorse", "<b>O que fazer:</b>\r\n• Mantenha a articulação em repouso.\r\n• Aplique gelo envolto em um pano por 20 minutos.\r\n• Mantenha o membro elevado.", false)};
+		return diseases;
+	}
 }
