@@ -122,7 +122,7 @@ namespace SimpleJSON
         }
     }
 
-    public class JSONClass : JSONNode
+    internal class JSONClass : JSONNode
     {
         internal readonly Dictionary<string, JSONNode> items = new Dictionary<string, JSONNode>();
 
@@ -137,11 +137,11 @@ namespace SimpleJSON
         }
     }
 
-    public class JSONData : JSONNode
+    internal class JSONData : JSONNode
     {
         private readonly string value;
 
-        public JSONData(string value)
+        internal JSONData(string value)
         {
             this.value = value;
         }
@@ -152,7 +152,7 @@ namespace SimpleJSON
         }
     }
 
-    public class JSONNull : JSONNode
+    internal class JSONNull : JSONNode
     {
     }
 }
