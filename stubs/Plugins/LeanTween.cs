@@ -16,7 +16,7 @@ public class LTDescr
     internal GameObject target;
     internal Action<float> apply;
     internal float from;
-    internal float to = 1f;
+    internal float to;
     internal float duration;
     internal bool cancelled;
     private Action onComplete;
@@ -106,7 +106,7 @@ public static class LeanTween
     public static LTDescr move(RectTransform rectTransform, Vector2 to, float time)
     {
         Vector2 from = rectTransform.anchoredPosition;
-        return Add(rectTransform.gameObject, time, progress =>
+        return Add(rectTransform.gameObject, 0f, 1f, time, progress =>
             rectTransform.anchoredPosition = new Vector2(from.x + (to.x - from.x) * progress, from.y + (to.y - from.y) * progress));
     }
 
@@ -115,18 +115,17 @@ public static class LeanTween
     /// </summary>
     public static LTDescr value(GameObject gameObject, float from, float to, float time)
     {
-        LTDescr tween = Add(gameObject, time, number => { });
-        tween.from = from;
-        tween.to = to;
-        return tween;
+        return Add(gameObject, from, to, time, number => { });
     }
 
-    private static LTDescr Add(GameObject target, float time, Action<float> apply)
+    private static LTDescr Add(GameObject target, float from, float to, float time, Action<float> apply)
     {
         if (runner == null)
             runner = new GameObject("~LeanTween").AddComponent<TweenRunner>();
         LTDescr tween = new LTDescr();
         tween.target = target;
+        tween.from = from;
+        tween.to = to;
         tween.duration = time;
         tween.apply = apply;
         tweens.Add(tween);

@@ -174,8 +174,10 @@ namespace UnityEngine
             foreach (GameObject gameObject in AllObjects().Where(o => o.activeInHierarchy))
             {
                 T component = gameObject.GetComponent<T>();
+                if (component == null)
+                    continue;
                 Text[] texts = gameObject.transform.GetComponentsInChildren<Text>(false);
-                if (component != null && (gameObject.name == name || (texts.Length > 0 && texts[0].text == name)))
+                if (gameObject.name == name || (texts.Length > 0 && texts[0].text == name))
                     found = component;
             }
             return found;
@@ -282,9 +284,7 @@ namespace UnityEngine
 
         private static List<MonoBehaviour> SubtreeBehaviours(GameObject gameObject)
         {
-            List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-            behaviours.AddRange(gameObject.transform.GetComponentsInChildren<MonoBehaviour>(true));
-            return behaviours;
+            return gameObject.transform.GetComponentsInChildren<MonoBehaviour>(true).ToList();
         }
 
         internal static void AddRoot(GameObject gameObject)
