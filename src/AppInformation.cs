@@ -308,6 +308,7 @@ public class AppInformation : UIScreen
     private IEnumerator OpenFacebookPage()
     {
         // Open Facebook App //
+        leftApp = false;
         Application.OpenURL(FACEBOOK_APP_FAN_PAGE_URL);
 
         // If the Facebook app opened, this app is paused within this second and leftApp gets set.

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Prime31;
 using UnityEngine;
@@ -117,6 +118,8 @@ public class JobTests
             Assert.Contains("Versão premium", screen);
             Assert.DoesNotContain("Atualizar doenças", screen);
 
+            // The user left the app and came back once before (the engine's pause message).
+            typeof(AppInformation).GetMethod("OnApplicationPause", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(TestApp.Find<AppInformation>(), null);
             app.Do("tap Página no Facebook");
             Assert.Matches("OpenURL: fb://page/\\d+\n(.*\n)*OpenURL: https://www.facebook.com/pages/", app.Log);
 
