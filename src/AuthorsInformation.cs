@@ -61,6 +61,7 @@ public class AuthorsInformation : MonoBehaviour
         appInformation.OnAuthorInformationHide();
         hiding = true;
 
+        LeanTween.cancel(gameObject);
         RectTransform rectTransform = (RectTransform)transform;
         if (instantHide)
         {
@@ -73,7 +74,6 @@ public class AuthorsInformation : MonoBehaviour
         }
         else
         {
-            LeanTween.cancel(gameObject);
             Vector2 targetPosition = new Vector2(originalPositionX, rectTransform.anchoredPosition.y);
             LTDescr descr = LeanTween.move(rectTransform, targetPosition, ANIMATION_DURATION);
             descr.setEase(LeanTweenType.easeOutQuart);

@@ -71,6 +71,7 @@ public class DiseaseInfo : MonoBehaviour
 
         hiding = true;
 
+        LeanTween.cancel (gameObject);
         RectTransform rectTransform = (RectTransform)transform;
         if(instantHide)
         {
@@ -82,7 +83,6 @@ public class DiseaseInfo : MonoBehaviour
         }
         else
         {
-            LeanTween.cancel (gameObject);
             Vector2 targetPosition = new Vector2(originalPositionX, rectTransform.anchoredPosition.y);
             LTDescr descr = LeanTween.move(rectTransform, targetPosition, ANIMATION_DURATION);
             descr.setOnComplete(OnCompleteHide);

@@ -119,7 +119,8 @@ public class JobTests
             Assert.DoesNotContain("Atualizar doenças", screen);
 
             // The user left the app and came back once before (the engine's pause message).
-            typeof(AppInformation).GetMethod("OnApplicationPause", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(TestApp.Find<AppInformation>(), null);
+            AppInformation information = TestApp.Find<AppInformation>();
+            typeof(AppInformation).GetMethod("OnApplicationPause", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(information, null);
             app.Do("tap Página no Facebook");
             Assert.Matches("OpenURL: fb://page/\\d+\n(.*\n)*OpenURL: https://www.facebook.com/pages/", app.Log);
 
@@ -131,6 +132,9 @@ public class JobTests
             Assert.DoesNotContain("Authors \"", screen);
             app.Do("tap Autores");
             Assert.DoesNotContain("Authors \"", app.Do("back"));
+            // Leaving the screen while the panel still slides in closes it for good.
+            information.OnAboutAuthorsButtonClick();
+            Assert.Contains("Logo", app.Do("tap Doenças", "tap Informações"));
 
             app.Do("tap Apagar dados");
             Assert.True(Player.HasQuit);
