@@ -40,6 +40,7 @@ public class AuthorsInformation : MonoBehaviour
         // Stops a hide still in progress, so its OnCompleteHide cannot deactivate the panel after
         // it reopens.
         LeanTween.cancel(gameObject);
+        hiding = false;
         RectTransform rectTransform = (RectTransform)transform;
         Vector2 targetPosition = new Vector2(0, rectTransform.anchoredPosition.y);
         LTDescr descr = LeanTween.move(rectTransform, targetPosition, ANIMATION_DURATION);

@@ -44,6 +44,7 @@ public class DiseaseInfo : MonoBehaviour
         // Stops a hide still in progress, so its OnCompleteHide cannot deactivate the panel after
         // it reopens.
         LeanTween.cancel (gameObject);
+        hiding = false;
         RectTransform rectTransform = (RectTransform)transform;
         Vector2 targetPosition = rectTransform.anchoredPosition;
         targetPosition = new Vector2(0, targetPosition.y);

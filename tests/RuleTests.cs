@@ -225,6 +225,12 @@ public class RuleTests
             string screen = app.Do("tap Febre", "back");
             Assert.DoesNotContain("Title \"Febre\"", screen);
             Assert.DoesNotContain("Deseja sair", screen);
+            // So it does while the disease slides in again over a slide-out cut short.
+            DiseaseInfo diseaseInfo = TestApp.Find<DiseaseInfo>();
+            app.Do("tap Febre");
+            diseaseInfo.Hide(false);
+            diseaseInfo.Show();
+            Assert.DoesNotContain("Deseja sair", app.Do("back"));
 
             screen = app.Do("back", "back");
             Assert.Contains("Deseja sair", screen);
