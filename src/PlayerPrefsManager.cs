@@ -161,6 +161,10 @@ public class PlayerPrefsManager {
         {
             PlayerPrefs.SetString(DISEASES_ID_KEY, diseases);
         }
+        else
+        {
+            PlayerPrefs.DeleteKey(DISEASES_ID_KEY);
+        }
     }
 
     public static void RemoveFromDiseasesIds(JSONArray diseasesIdsToRemove)

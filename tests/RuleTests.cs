@@ -65,6 +65,10 @@ public class RuleTests
 
             DiseaseManager.LoadFromDisk();
             Assert.Equal("A2", Assert.Single(DiseaseManager.GetDiseases()).GetName());
+
+            // Removing the last disease leaves no saved ids.
+            DiseaseManager.OnDiseasesRemoved((JSONArray)JSON.Parse("[1]"));
+            Assert.Null(PlayerPrefsManager.GetDiseasesId());
         }
     }
 
