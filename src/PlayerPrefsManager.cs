@@ -169,7 +169,7 @@ public class PlayerPrefsManager {
 
     public static void RemoveFromDiseasesIds(JSONArray diseasesIdsToRemove)
     {
-        List<int> diseasesIds = GetDiseasesId();
+        List<int> diseasesIds = GetDiseasesId() ?? new List<int>();
 
         int length = diseasesIdsToRemove.Count;
         int diseaseIdToRemove;

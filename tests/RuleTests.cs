@@ -66,7 +66,9 @@ public class RuleTests
             DiseaseManager.LoadFromDisk();
             Assert.Equal("A2", Assert.Single(DiseaseManager.GetDiseases()).GetName());
 
-            // Removing the last disease leaves no saved ids.
+            // Removing the last disease leaves no saved ids, and a later removal finds none.
+            DiseaseManager.OnDiseasesRemoved((JSONArray)JSON.Parse("[1]"));
+            Assert.Null(PlayerPrefsManager.GetDiseasesId());
             DiseaseManager.OnDiseasesRemoved((JSONArray)JSON.Parse("[1]"));
             Assert.Null(PlayerPrefsManager.GetDiseasesId());
         }
