@@ -167,7 +167,7 @@ public class Disease
                 // Removes the 4 characters of "<li>" just appended, then adds a tab and the bold
                 // item number, e.g. "\t<b>1</b>. ".
                 newText = newText.Remove(newText.Length - 1 - 3, 4);
-                newText += "\t#$bold-begin$#" + numOrder.ToString() + "#$bold-end$#. ";
+                newText += "#$tab-begin$##$bold-begin$#" + numOrder.ToString() + "#$bold-end$#. ";
 
                 numOrder++;
 
@@ -366,8 +366,8 @@ public class Disease
 
     private string ReplaceTags(string htmlContent)
     {
-        // Removing every tab here also removes the ordered-list tabs added during parsing. The
-        // margin tabs survive because they are still placeholders at this point.
+        // Only the source's tabs are removed here. The ordered-list and margin tabs added during
+        // parsing are still placeholders at this point.
         htmlContent = htmlContent.Replace("\t", string.Empty);
 
         htmlContent = ReplaceMultipleNewLines(htmlContent, 2);

@@ -17,8 +17,8 @@ public class RuleTests
     [Fact]
     public void Disease_ConvertsHtmlToRichText()
     {
-        // Ordered lists are numbered in bold, from 1 again in each list.
-        Assert.Equal("\r\na<b>1</b>. um<b>2</b>. dois<b>1</b>. tres", Convert("<p>a</p><ol><li>um</li><li>dois</li></ol><ol><li>tres</li></ol>"));
+        // Ordered lists are indented and numbered in bold, from 1 again in each list.
+        Assert.Equal("\r\na\t<b>1</b>. um\t<b>2</b>. dois\t<b>1</b>. tres", Convert("<p>a</p><ol><li>um</li><li>dois</li></ol><ol><li>tres</li></ol>"));
         Assert.Equal("\r\n• a\r\n\r\n○ b\r\n", Convert("<ul>\r\n<li>a</li>\r\n</ul>\r\n<ul style=\"list-style-type:circle;\">\r\n<li>b</li>\r\n</ul>"));
         Assert.Equal("<b>b</b> <i>i</i> u\nx", Convert("<strong>b</strong> <em>i</em> <u>u</u><br />x"));
         Assert.Equal("<color=#cc0000>r</color> <color=#00ff00>g</color>", Convert("<span style=\"color:#cc0000\">r</span> <font color=\"#00ff00\">g</font>"));
