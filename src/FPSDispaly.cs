@@ -58,15 +58,12 @@ public class FPSDispaly : MonoBehaviour
                 }
 
                 fpsField.text = frameCount.ToString();
-
-                // The frame count is reset only when a field is set, so with a null field the
-                // logged count keeps growing every window.
-                frameCount = 0f;
             }
             else
             {
                 Debug.Log(frameCount + "fps");
             }
+            frameCount = 0f;
         }
     }
 }
