@@ -290,8 +290,8 @@ public class Disease
                             currentText = currentText.Remove(currentText.Length - 1 - 4, 5);
 
                             // Each 40 px of left margin becomes one tab, e.g. margin-left:80px
-                            // gives 2 tabs. A value that is not an integer makes int.Parse throw.
-                            int tabCount = int.Parse(currentText) / 40;
+                            // gives 2 tabs. A fractional value is cut to whole pixels.
+                            int tabCount = (int)float.Parse(currentText, System.Globalization.CultureInfo.InvariantCulture) / 40;
                             for (int j = 0; j < tabCount; j++)
                             {
                                 newText += "#$tab-begin$#";
