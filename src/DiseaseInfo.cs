@@ -116,8 +116,7 @@ public class DiseaseInfo : MonoBehaviour
         {
             if (disease.GetDescription() != null)
             {
-                string description = disease.GetDescription();
-                contentField.text = description;
+                contentField.text = disease.GetDescription();
             }
 
             if (disease.GetName() != null)

@@ -14,7 +14,7 @@ public class FPSDispaly : MonoBehaviour
     /// The RGB channels are given as 0-255 values divided by 255, because Color expects 0-1. Here
     /// that is 255/255 = 1 and 206/255 ≈ 0.81.
     /// </summary>
-    private static Color MEDIUM_FRAME_RATE_COLOR = new Color(255f / (float)255, 206f / (float)255, 0f, 1f);
+    private static Color MEDIUM_FRAME_RATE_COLOR = new Color(255f / 255, 206f / 255, 0f, 1f);
 
     [SerializeField]
     private Text fpsField;
