@@ -7,14 +7,13 @@ public partial class DiseaseManager {
 
 	private static void AddDisease(Disease disease) {
 		if(diseases != null) {
-			List<Disease> d = diseases;
-			Disease di = null;
+			Disease listedDisease = null;
 
-			int diId = disease.GetId();
-			for(int i=0; i < d.Count; i++) {
-				di = d[i];
-				if(di.GetId() == diId) {
-					RemoveDisease(di, false);
+			int diseaseId = disease.GetId();
+			for(int i=0; i < diseases.Count; i++) {
+				listedDisease = diseases[i];
+				if(listedDisease.GetId() == diseaseId) {
+					RemoveDisease(listedDisease, false);
 					break;
 				}
 			}

@@ -139,10 +139,10 @@ public partial class DiseaseManager
 		favoriteDiseases = new List<Disease>();
 		String favorites = PlayerPrefsManager.GetFavoriteDiseasesIdList();
 		if(favorites != null && favorites.Length > 0){
-			 string[] s = favorites.Split(',');
-			 for(int i=0; i<s.Length; i++){
+			 string[] favoriteIds = favorites.Split(',');
+			 for(int i=0; i<favoriteIds.Length; i++){
 				// int.Parse throws if any stored entry is not a number.
-				int id = int.Parse(s[i]);
+				int id = int.Parse(favoriteIds[i]);
 				AddToFavorites(GetDiseaseById(id));
 			 }
 		}
